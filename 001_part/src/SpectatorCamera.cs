@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; attaching it adds no behaviour of its own.
+/// </summary>
+public class SpectatorCamera : MonoBehaviour {
+}
