@@ -340,12 +340,12 @@ public class LocalPlayer : LocalPlayerEvents {
                         }
                     });
                 } else {
-                    // The callback here does not check ok, so the level load happens whatever the
-                    // server replies.
                     GameState.gameServer.MoveToNewMap("Space", delegate(bool ok) {
-                        GameState.previousExit = "Town";
-                        GameState.newMapName = "Space";
-                        Application.LoadLevel("LoadingScreen");
+                        if(ok) {
+                            GameState.previousExit = "Town";
+                            GameState.newMapName = "Space";
+                            Application.LoadLevel("LoadingScreen");
+                        }
                     });
                 }
 
@@ -395,9 +395,7 @@ public class LocalPlayer : LocalPlayerEvents {
             arenaScoresPanel.UpdatePanel();
         }
         if (chatText.gameObject.activeSelf && !chatInput.gameObject.activeSelf) {
-            // TimeSpan.Seconds is only the seconds part (0 to 59), not the total elapsed time. The
-            // chat therefore hides once more than 10 s of the current minute have passed.
-            if ((System.DateTime.Now - lastChatMessage).Seconds > 10) {
+            if ((System.DateTime.Now - lastChatMessage).TotalSeconds > 10) {
                 chatText.gameObject.SetActive(false);
             }
         }
@@ -497,7 +495,7 @@ public class LocalPlayer : LocalPlayerEvents {
         }
 
         if (spectatorChatText.gameObject.activeSelf) {
-            if ((System.DateTime.Now - lastChatMessage).Seconds > 10) {
+            if ((System.DateTime.Now - lastChatMessage).TotalSeconds > 10) {
                 spectatorChatText.gameObject.SetActive(false);
             }
         }
@@ -894,7 +892,7 @@ public class LocalPlayer : LocalPlayerEvents {
 			questText.gameObject.SetActive(false);
 		} else {
 			questText.gameObject.SetActive(true);
-			if (objective.GetType() == typeof(_KillObjective)) {
+			if (objective.GetType() == typeof(KillObjective)) {
 				KillObjective killObjective = (KillObjective)objective;
 
 				// A non-zero targetCount shows kills against the target. Otherwise, on the target
@@ -961,11 +959,11 @@ public class LocalPlayer : LocalPlayerEvents {
             return;
         }
 
-		if (text.textType == NPCQuestText.NPCQuestTextType.NEW)
+		if (text.textType == NPCQuestText.NPCQuestTextType.StartQuest)
 			newQuestText.Begin(npc, text);
-		else if (text.textType == NPCQuestText.NPCQuestTextType.BUYSELL)
+		else if (text.textType == NPCQuestText.NPCQuestTextType.BuySellNext)
 			buySellQuestText.Begin(npc, text);
-        else if (text.textType == NPCQuestText.NPCQuestTextType.CHALLENGE) {
+        else if (text.textType == NPCQuestText.NPCQuestTextType.WebFlag) {
             // Challenge text waits for the master server to report whether the challenge is
             // solved, so it opens after that reply.
             GameState.masterServer.HasSolved(text.targetName, delegate(bool solved) {
@@ -988,7 +986,7 @@ public class LocalPlayer : LocalPlayerEvents {
 
 	public override void OnPlayMusic(string name)
 	{
-		if (AudioController.DoesInstanceExist() == null) {
+		if (!AudioController.DoesInstanceExist()) {
 			return;
 		}
 		

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Enemy : MonoBehaviour
+{
+	public string enemyName;
+	public int health = 100;
+}

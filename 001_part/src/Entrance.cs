@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a place where players enter the level.
+/// </summary>
+public class Entrance : MonoBehaviour {
+}

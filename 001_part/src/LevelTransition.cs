@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelTransition : MonoBehaviour
+{
+	public string levelDescription;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ReplicatedObject : MonoBehaviour
+{
+	public string replicationName;
+}
