@@ -11,8 +11,6 @@ public static class Scene {
 	public static void New() {
 		foreach (Transform t in Object.FindObjectsOfType(typeof(Transform)))
 			if (t.parent == null) Object.Destroy(t.gameObject);
-		Input.keysDown.Clear();
-		Input.keysUp.Clear();
 		PlayerPrefs.DeleteAll();
 		GameState.isArena = GameState.isSpectator = false;
 		GameState.localPlayerInventory = new Inventory();
@@ -21,7 +19,7 @@ public static class Scene {
 		GameState.DisconnectFromMasterServer();
 	}
 
-	// An object holding a component of each type; the object is active once its fields are set.
+	// An object with the components, made active once their empty fields are filled.
 	public static T Make<T>(string name = "Object", bool active = true, GameObject parent = null, params Type[] others) where T : Component {
 		var go = new GameObject(name);
 		go.SetActive(false);
@@ -37,23 +35,21 @@ public static class Scene {
 		return (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(t).Invoke(go, null);
 	}
 
-	// Gives each empty inspector field an object of its own, as a scene would; a component that the
-	// object or a parent holds is used as it is. Game scripts and inputs start inactive, grids get a UIGrid.
+	// Each empty inspector field gets a child object of its own, or what a parent holds; game scripts
+	// and inputs start inactive, transforms are grids, labels are labels.
 	static void Fill(Component c) {
-		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			if (f.GetValue(c) != null && !(f.GetValue(c) is Array && ((Array)f.GetValue(c)).Length == 0)) continue;
+		foreach (FieldInfo f in c.GetType().GetFields()) {
 			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-			if (t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)) continue;
+			if (f.GetValue(c) != null || (t != typeof(GameObject) && !t.IsSubclassOf(typeof(Component)))) continue;
 			Array values = Array.CreateInstance(t, f.FieldType.IsArray ? 8 : 1);
 			for (int i = 0; i < values.Length; i++) {
 				Component own = null;
 				for (Transform p = c.transform; p != null && own == null && t != typeof(GameObject); p = p.parent) own = p.GetComponent(t);
-				if (own != null) { values.SetValue(own, i); continue; }
-				bool active = t.Assembly != typeof(Scene).Assembly && t.Assembly != typeof(LocalPlayer).Assembly && t != typeof(UIInput);
-				Component made = t == typeof(GameObject) ? Make<Transform>(f.Name, true, c.gameObject)
+				bool active = t.Assembly == typeof(Component).Assembly && t != typeof(UIInput);
+				own = own ?? (t == typeof(GameObject) ? Make<Transform>(f.Name, true, c.gameObject, f.Name.EndsWith("Label") ? new[] { typeof(UILabel), typeof(TweenAlpha) } : new Type[0])
 					: t == typeof(Transform) ? Make<UIGrid>(f.Name, true, c.gameObject).transform
-					: (Component)typeof(Scene).GetMethod("Make").MakeGenericMethod(t).Invoke(null, new object[] { f.Name, active, c.gameObject, new Type[0] });
-				values.SetValue(t == typeof(GameObject) ? (object)made.gameObject : made, i);
+					: (Component)typeof(Scene).GetMethod("Make").MakeGenericMethod(t).Invoke(null, new object[] { f.Name, active, c.gameObject, new Type[0] }));
+				values.SetValue(t == typeof(GameObject) ? (object)own.gameObject : own, i);
 			}
 			f.SetValue(c, f.FieldType.IsArray ? values : values.GetValue(0));
 		}
@@ -61,9 +57,8 @@ public static class Scene {
 
 	// The local player's object, with UFPS's components, its FPS camera and its HUD.
 	public static LocalPlayer Player() {
-		var go = new GameObject("Player");
+		var go = new GameObject("Player") { tag = "Player" };
 		go.SetActive(false);
-		go.tag = "Player";
 		foreach (Type t in new[] { typeof(Player), typeof(CharacterController), typeof(vp_FPPlayerEventHandler), typeof(vp_FPController), typeof(vp_FPInput),
 			typeof(vp_FootstepManager), typeof(vp_SimpleCrosshair), typeof(vp_FPInteractManager), typeof(vp_FPWeaponHandler) }) Add(go, t);
 		Make<vp_FPCamera>("FPSCamera", true, go);
