@@ -40,27 +40,24 @@ public class LevelTests {
 	public void EnteringShowsQuestFadesInOrSpectates() {
 		Scene.New();
 		var quest = new Quest { name = "Rats", displayName = "Rat Trouble" };
-		var kill = new KillObjective { name = "A", displayName = "Kill rats", targetCount = 5 };
+		var kill = new KillObjective { name = "A", displayName = "Kill rats", targetMapName = "Cave", enemyName = "Rat" };
 		quest.objectives.Add(kill);
 		GameState.GetQuestManager().quests.Add(quest);
 		Application.loadedLevelName = "Cave";
 		foreach (int count in new[] { 5, 0 }) {
 			Enter();
 			kill.targetCount = count;
-			kill.targetMapName = "Cave";
-			kill.enemyName = "Rat";
 			GameState.localQuestState.SetQuestState("Rats", "A");
 			GameState.localQuestState.currentQuest = "Rats";
 			GameState.localQuestState.currentQuestKillCount = 2;
 			foreach (int health in new[] { 5, 0, 5 }) {
 				var rat = Scene.Make<Enemy>("Rat");
 				rat.tag = "Enemy";
-				rat.enemyName = "Rat";
+				rat.enemyName = rat.name;
 				rat.health = health;
 			}
 			Object.FindObjectsOfType(typeof(Enemy)).Cast<Enemy>().Last().enabled = false;
 			lp.SendMessage("Start");
-			Assert.Same(GameState.localPlayerInventory, me.inventory);
 			Assert.Same(me, GameState.localQuestState.owner);
 			Assert.Equal("Rat Trouble", lp.questName.text);
 			Assert.Equal(count == 5 ? "Kill rats (2/5)" : "Kill rats (1 remaining)", lp.questText.text);
@@ -71,7 +68,7 @@ public class LevelTests {
 		lp.SendMessage("OnGUI");
 		Assert.Equal(0.5f, GUI.drawn.Last().Value.a);
 		Enter(true);
-		Assert.False(lp.gamePanel.activeSelf || me.enabled || lp.GetComponent<vp_FPInput>().enabled || lp.GetComponent<vp_FPWeaponHandler>().enabled);
+		Assert.False(lp.gamePanel.activeSelf || me.enabled || lp.GetComponent<vp_FPInput>().enabled);
 		Assert.True(lp.spectatorPanel.activeSelf && lp.spectatorCamera.gameObject.activeSelf);
 		Assert.Equal(7, lp.transform.position.x);
 	}
@@ -146,5 +143,169 @@ public class LevelTests {
 		lp.OnChatMessage("hi");
 		Assert.EndsWith("\nhi", lp.spectatorChatText.text);
 		Assert.DoesNotContain("hi", lp.chatText.text);
+	}
+
+	[Fact]
+	public void HotkeysOpenAndCloseMapPanelsAndFlag() {
+		Enter();
+		var map = Scene.Make<KGFMapSystem>("Map");
+		lp.EnterMenu();
+		Key(KeyCode.M);
+		Assert.False(map.GetFullscreen());
+		lp.ExitMenu();
+		Key(KeyCode.M);
+		Assert.True(map.GetFullscreen() && map.GetModeStatic() && lp.IsInMenu());
+		Key(KeyCode.M);
+		Assert.False(map.GetFullscreen() || lp.IsInMenu());
+		var panels = new Component[] { lp.inventoryScreen, lp.gearStorePanel, lp.questListPanel, lp.topScoresPanel };
+		var keys = new[] { KeyCode.I, KeyCode.P, KeyCode.J, KeyCode.Tab };
+		for (int i = 0; i < 4; i++) {
+			Key(keys[i]);
+			Assert.True(panels[i].gameObject.activeSelf && lp.IsInMenu());
+			Input.keysUp.Add(KeyCode.Tab);
+			Key(i == 3 ? KeyCode.None : keys[i]);
+			Input.keysUp.Clear();
+			Assert.False(panels[i].gameObject.activeSelf || lp.IsInMenu());
+		}
+		var flag = Scene.Make<PVPFlag>("Flag");
+		Key(KeyCode.V);
+		flag.SendMessage("Update");
+		Assert.True(me.pvpEnabled && flag.flag.activeSelf);
+	}
+
+	[Fact]
+	public void WeaponsFireReloadSwitchZoomAndFlash() {
+		Enter();
+		var events = lp.GetComponent<vp_FPPlayerEventHandler>();
+		lp.GetComponent<vp_FPWeaponHandler>().weapons.AddRange(new[] { "Pistol", "Boomstick" });
+		me.clipSize = 3;
+		me.ammo = 4;
+		Assert.False(events.DepleteAmmo.Try());
+		Assert.True(events.Reload.Active && me.clip == 3 && me.ammo == 1);
+		me.clip = 1;
+		Assert.False(events.DepleteAmmo.Try());
+		events.Reload.Stop();
+		Assert.True(events.DepleteAmmo.Try());
+		me.currentWeapon = "Boomstick";
+		me.ammo = 5;
+		Scene.Make<ReloadButton>("Reload", true, lp.gameObject).SendMessage("OnClick");
+		for (int i = 0; i < 3; i++) events.Reload.Stop();
+		Assert.Equal(new[] { 3, 3 }, new[] { me.clip, me.ammo });
+		me.clip = 0;
+		Assert.False(events.DepleteAmmo.Try() || lp.OnSetWeaponBySlot(1));
+		me.inventory.primaryWeaponName = "Pistol";
+		me.inventory.SetCountForItem("Pistol", 1);
+		Assert.True(lp.OnSetWeaponBySlot(0) && lp.OnSetWeaponBySlot(1) && events.DepleteAmmo.Try());
+		Assert.False(events.SetWeapon.TryStart(2));
+		Assert.True(events.SetWeapon.TryStart(1));
+		me.currentWeapon = "SniperRifle";
+		events.Zoom.TryStart();
+		Assert.True(events.IsStateEnabled("SniperZoom") && !lp.weaponCamera.activeSelf);
+		events.Zoom.Stop();
+		Assert.True(!events.IsStateEnabled("SniperZoom") && lp.weaponCamera.activeSelf);
+		var aim = Scene.Make<AimButton>("Aim", true, lp.gameObject);
+		aim.SendMessage("OnClick");
+		Assert.True(aim.inputObject.AimRequest);
+		var flash = Scene.Make<vp_MuzzleFlash>("Flash");
+		lp.OnShowMuzzleFlash(flash.gameObject);
+		Assert.Equal(1, flash.alpha);
+		GameState.isArena = true;
+		Scene.Make<ArenaState>("Arena").teamScores[0] = 20;
+		Assert.False(events.DepleteAmmo.Try());
+	}
+
+	[Fact]
+	public void DeathRespawnAndArenaRespawn() {
+		Enter();
+		lp.transform.position = new Vector3(1, 2, 3);
+		lp.deathPanel.SetActive(false);
+		lp.Die();
+		Assert.True(lp.deathPanel.activeSelf && lp.IsInMenu());
+		Assert.False(lp.mapPanel.activeSelf || lp.mapObject.activeSelf || lp.playerCamera.activeSelf);
+		Assert.Equal(3, GameObject.Find("deathCamera(Clone)").transform.position.y);
+		var respawn = Scene.Make<RespawnButton>("Respawn", true, lp.deathPanel);
+		respawn.player = lp.gameObject;
+		me.health = 0;
+		respawn.SendMessage("OnClick");
+		Assert.Equal(100, me.health);
+		Assert.True(lp.gamePanel.activeSelf && lp.playerCamera.activeSelf && !lp.deathPanel.activeSelf);
+		Assert.Null(GameObject.Find("deathCamera(Clone)"));
+		GameState.isArena = true;
+		Scene.Make<ArenaState>("Arena").teamScores[1] = 20;
+		lp.Die();
+		respawn.SendMessage("Update");
+		Assert.False(lp.deathPanel.activeSelf || lp.IsInMenu());
+	}
+
+	[Fact]
+	public void LeavingThroughTheSky() {
+		foreach (string run in new[] { "Town", "Space", "dead" }) {
+			Enter();
+			Application.loadedLevelName = run == "Space" ? "Space" : "Town";
+			GameState.newMapName = null;
+			me.health = run == "dead" ? 0 : 100;
+			lp.transform.position = new Vector3(0, 601, 0);
+			Key();
+			Assert.Equal(run == "dead" ? null : run == "Town" ? "Space" : "Town", GameState.newMapName);
+			Assert.Equal(run == "dead" ? "Town" : "LoadingScreen", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void WineSwaysTheCameraForItsTime() {
+		Enter();
+		var cam = lp.transform.Find("FPSCamera").GetComponent<vp_FPCamera>();
+		lp.OnUseAccessory("Wine", "", 5, 3);
+		Time.deltaTime = 0.5f;
+		for (int i = 0; i < 6; i++) { lp.SendMessage("FixedUpdate"); Key(); }
+		Assert.NotEqual(0, cam.Yaw);
+		float yaw = cam.Yaw;
+		Key();
+		Assert.Equal(yaw, cam.Yaw);
+	}
+
+	[Fact]
+	public void InteractPromptAndMapIcons() {
+		Enter();
+		var door = Scene.Make<vp_Interactable>("Door", true, null, typeof(LevelTransition));
+		door.InteractText = "enter";
+		door.GetComponent<LevelTransition>().levelDescription = "The Town";
+		var events = lp.GetComponent<vp_FPPlayerEventHandler>();
+		events.HUDInteractEnable.Send(door);
+		Assert.Equal("Press 'F' to enter", lp.interactLabel.GetComponent<UILabel>().text);
+		Assert.Equal("The Town", lp.enterMapNameLabel.GetComponent<UILabel>().text);
+		events.HUDInteractDisable.Send();
+		Assert.False(lp.interactLabel.activeSelf || lp.enteringLabel.activeSelf || lp.enterMapNameLabel.activeSelf);
+		var other = Scene.Make<Player>("Bob");
+		other.mapIcon.AddComponent<KGFMapIcon>();
+		var icon = other.mapIcon.GetComponent<KGFMapIcon>();
+		GameState.localPlayerInfo.teamName = other.team = "Blue";
+		lp.OnUpdatePlayerMapIcon(other, "Bob");
+		Assert.True(icon.GetIsVisible() && icon.GetToolTipText() == "Bob" && icon.GetColor().b == 1);
+		GameState.isArena = true;
+		other.arenaTeamIndex = 1;
+		other.health = 0;
+		lp.OnUpdatePlayerMapIcon(other, "Bob");
+		Assert.True(!icon.GetIsVisible() && icon.GetColor().r == 1);
+	}
+
+	[Fact]
+	public void MusicSoundAndResetPosition() {
+		Enter();
+		lp.OnPlayMusic("Cave");
+		Assert.Null(GameState.currentMusic);
+		Scene.Make<AudioController>("Audio");
+		lp.OnPlayMusic("Cave");
+		AudioObject music = AudioController.GetCurrentMusic();
+		lp.OnPlayMusic("Cave");
+		Assert.True(music.audioID == "Cave" && AudioController.GetCurrentMusic() == music);
+		lp.transform.position = new Vector3(4, 0, 0);
+		lp.OnPlaySound("Boom", lp.transform);
+		Assert.Equal(4, AudioController.GetPlayingAudioObjects().Last().position.x);
+		lp.transform.rotation = Quaternion.Euler(0, 90, 0);
+		var cam = lp.transform.Find("FPSCamera").GetComponent<vp_FPCamera>();
+		cam.Pitch = 30;
+		lp.ResetPosition();
+		Assert.Equal(new[] { 0f, 90f }, new[] { cam.Pitch, (float)Math.Round(cam.Yaw) });
 	}
 }

@@ -44,7 +44,7 @@ public static class Scene {
 			Array values = Array.CreateInstance(t, f.FieldType.IsArray ? 8 : 1);
 			for (int i = 0; i < values.Length; i++) {
 				Component own = null;
-				for (Transform p = c.transform; p != null && own == null && t != typeof(GameObject); p = p.parent) own = p.GetComponent(t);
+				for (Transform p = c.transform; p != null && own == null && t != typeof(GameObject) && t != typeof(Transform); p = p.parent) own = p.GetComponent(t);
 				bool active = t.Assembly == typeof(Component).Assembly && t != typeof(UIInput);
 				own = own ?? (t == typeof(GameObject) ? Make<Transform>(f.Name, true, c.gameObject, f.Name.EndsWith("Label") ? new[] { typeof(UILabel), typeof(TweenAlpha) } : new Type[0])
 					: t == typeof(Transform) ? Make<UIGrid>(f.Name, true, c.gameObject).transform
