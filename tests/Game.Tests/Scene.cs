@@ -35,9 +35,11 @@ public static class Scene {
 		return (Component)typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(t).Invoke(go, null);
 	}
 
-	// Each empty inspector field gets a child object of its own, or what a parent holds; game scripts
-	// and inputs start inactive, transforms are grids, labels are labels.
+	// Each empty inspector field gets an object of its own under the root, or what a parent holds;
+	// game scripts and inputs start inactive, transforms are grids, labels are labels.
 	static void Fill(Component c) {
+		GameObject root = c.gameObject;
+		while (root.transform.parent != null) root = root.transform.parent.gameObject;
 		foreach (FieldInfo f in c.GetType().GetFields()) {
 			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
 			if (f.GetValue(c) != null || (t != typeof(GameObject) && !t.IsSubclassOf(typeof(Component)))) continue;
@@ -46,9 +48,9 @@ public static class Scene {
 				Component own = null;
 				for (Transform p = c.transform; p != null && own == null && t != typeof(GameObject) && t != typeof(Transform); p = p.parent) own = p.GetComponent(t);
 				bool active = t.Assembly == typeof(Component).Assembly && t != typeof(UIInput);
-				own = own ?? (t == typeof(GameObject) ? Make<Transform>(f.Name, true, c.gameObject, f.Name.EndsWith("Label") ? new[] { typeof(UILabel), typeof(TweenAlpha) } : new Type[0])
-					: t == typeof(Transform) ? Make<UIGrid>(f.Name, true, c.gameObject).transform
-					: (Component)typeof(Scene).GetMethod("Make").MakeGenericMethod(t).Invoke(null, new object[] { f.Name, active, c.gameObject, new Type[0] }));
+				own = own ?? (t == typeof(GameObject) ? Make<Transform>(f.Name, true, root, f.Name.EndsWith("Label") ? new[] { typeof(UILabel), typeof(TweenAlpha) } : new Type[0])
+					: t == typeof(Transform) ? Make<UIGrid>(f.Name, true, root).transform
+					: (Component)typeof(Scene).GetMethod("Make").MakeGenericMethod(t).Invoke(null, new object[] { f.Name, active, root, new Type[0] }));
 				values.SetValue(t == typeof(GameObject) ? (object)own.gameObject : own, i);
 			}
 			f.SetValue(c, f.FieldType.IsArray ? values : values.GetValue(0));
