@@ -7,13 +7,15 @@ using Object = UnityEngine.Object;
 
 // The local player in the level, with the game-server stand-in.
 public class LevelTests {
-	static LocalPlayer lp;
+	internal static LocalPlayer lp;
 	static Player me;
 
-	static void Enter(bool spectator = false) {
+	internal static void Enter(bool spectator = false, bool arena = false) {
 		Scene.New();
 		GameState.isSpectator = spectator;
-		if (spectator) Scene.Make<Entrance>("Entrance").transform.position = new Vector3(7, 1, 3);
+		GameState.isArena = arena;
+		Scene.Make<Entrance>("Entrance").transform.position = new Vector3(7, 1, 3);
+		Scene.Make<ArenaState>("Arena").teamScores = new[] { 3, 4 };
 		Time.deltaTime = 0.02f;
 		GameState.localPlayerInfo.name = "Ann";
 		lp = Scene.Player();
@@ -21,6 +23,8 @@ public class LevelTests {
 		lp.blackTexture = lp.damageFlashTexture = new Texture();
 		lp.SendMessage("Start");
 	}
+
+	static vp_FPCamera Cam { get { return lp.transform.Find("FPSCamera").GetComponent<vp_FPCamera>(); } }
 
 	static void Key(params KeyCode[] keys) { Scene.Frame("Update", keys, lp); }
 
@@ -210,7 +214,7 @@ public class LevelTests {
 		lp.OnShowMuzzleFlash(flash.gameObject);
 		Assert.Equal(1, flash.alpha);
 		GameState.isArena = true;
-		Scene.Make<ArenaState>("Arena").teamScores[0] = 20;
+		ArenaState.instance.teamScores[0] = 20;
 		Assert.False(events.DepleteAmmo.Try());
 	}
 
@@ -227,11 +231,10 @@ public class LevelTests {
 		respawn.player = lp.gameObject;
 		me.health = 0;
 		respawn.SendMessage("OnClick");
-		Assert.Equal(100, me.health);
-		Assert.True(lp.gamePanel.activeSelf && lp.playerCamera.activeSelf && !lp.deathPanel.activeSelf);
+		Assert.True(me.health == 100 && lp.gamePanel.activeSelf && lp.playerCamera.activeSelf && !lp.deathPanel.activeSelf);
 		Assert.Null(GameObject.Find("deathCamera(Clone)"));
 		GameState.isArena = true;
-		Scene.Make<ArenaState>("Arena").teamScores[1] = 20;
+		ArenaState.instance.teamScores[1] = 20;
 		lp.Die();
 		respawn.SendMessage("Update");
 		Assert.False(lp.deathPanel.activeSelf || lp.IsInMenu());
@@ -254,14 +257,12 @@ public class LevelTests {
 	[Fact]
 	public void WineSwaysTheCameraForItsTime() {
 		Enter();
-		var cam = lp.transform.Find("FPSCamera").GetComponent<vp_FPCamera>();
 		lp.OnUseAccessory("Wine", "", 5, 3);
 		Time.deltaTime = 0.5f;
 		for (int i = 0; i < 6; i++) { lp.SendMessage("FixedUpdate"); Key(); }
-		Assert.NotEqual(0, cam.Yaw);
-		float yaw = cam.Yaw;
+		float yaw = Cam.Yaw;
 		Key();
-		Assert.Equal(yaw, cam.Yaw);
+		Assert.True(yaw != 0 && yaw == Cam.Yaw);
 	}
 
 	[Fact]
@@ -277,8 +278,7 @@ public class LevelTests {
 		events.HUDInteractDisable.Send();
 		Assert.False(lp.interactLabel.activeSelf || lp.enteringLabel.activeSelf || lp.enterMapNameLabel.activeSelf);
 		var other = Scene.Make<Player>("Bob");
-		other.mapIcon.AddComponent<KGFMapIcon>();
-		var icon = other.mapIcon.GetComponent<KGFMapIcon>();
+		var icon = other.mapIcon.AddComponent<KGFMapIcon>();
 		GameState.localPlayerInfo.teamName = other.team = "Blue";
 		lp.OnUpdatePlayerMapIcon(other, "Bob");
 		Assert.True(icon.GetIsVisible() && icon.GetToolTipText() == "Bob" && icon.GetColor().b == 1);
@@ -303,9 +303,8 @@ public class LevelTests {
 		lp.OnPlaySound("Boom", lp.transform);
 		Assert.Equal(4, AudioController.GetPlayingAudioObjects().Last().position.x);
 		lp.transform.rotation = Quaternion.Euler(0, 90, 0);
-		var cam = lp.transform.Find("FPSCamera").GetComponent<vp_FPCamera>();
-		cam.Pitch = 30;
+		Cam.Pitch = 30;
 		lp.ResetPosition();
-		Assert.Equal(new[] { 0f, 90f }, new[] { cam.Pitch, (float)Math.Round(cam.Yaw) });
+		Assert.Equal(new[] { 0f, 90f }, new[] { Cam.Pitch, (float)Math.Round(Cam.Yaw) });
 	}
 }

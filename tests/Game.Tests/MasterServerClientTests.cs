@@ -1,30 +1,21 @@
 extern alias Server;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using Microsoft.Data.Sqlite;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 
+// The master server's start, for Wire.Start.
+public static class Program {
+	public static System.Action<string[]> Main = Server::Program.Main;
+}
+
 // The client's scripts against the real master server, run in-process on a free loopback port.
 public class MasterServerClientTests {
 	static int Start(string flagSql = null, string registration = "open") {
-		string db = System.IO.Path.GetTempFileName();
+		string db = Wire.NewDb();
 		new Server::Database(db);
-		if (flagSql != null) using (var c = new SqliteConnection("Data Source=" + db)) { c.Open(); var cmd = c.CreateCommand(); cmd.CommandText = flagSql; cmd.ExecuteNonQuery(); }
-		var l = new TcpListener(IPAddress.Loopback, 0);
-		l.Start();
-		int port = ((IPEndPoint)l.LocalEndpoint).Port;
-		l.Stop();
-		new Thread(() => Server::Program.Main(new[] { "--port", port.ToString(), "--database", db, "--registration", registration })) { IsBackground = true }.Start();
-		for (int i = 0; i < 100 && !Connects(port); i++) Thread.Sleep(50);
-		return port;
-	}
-
-	static bool Connects(int port) {
-		try { new TcpClient("127.0.0.1", port).Close(); return true; } catch (SocketException) { return false; }
+		if (flagSql != null) Wire.Sql(db, flagSql);
+		return Wire.Start(db, "--registration", registration);
 	}
 
 	static void Connect(int port) {
@@ -181,10 +172,9 @@ public class MasterServerClientTests {
 	[Fact]
 	public void ErrorPanelDropsConnection() {
 		Connect(Start());
-		Scene.Make<MasterServerErrorPanel>("Error", false).Show();
-		Assert.False(GameState.IsMasterServerConnected());
-		Assert.Null(GameState.masterServer);
-		Assert.True(Object.FindObjectOfType(typeof(MasterServerErrorPanel)) != null);
+		var panel = Scene.Make<MasterServerErrorPanel>("Error", false);
+		panel.Show();
+		Assert.True(panel.gameObject.activeSelf && !GameState.IsMasterServerConnected());
 	}
 
 	[Fact]

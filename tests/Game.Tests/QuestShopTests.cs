@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Kind = NPCQuestText.NPCQuestTextType;
 
 // Quests, NPC texts, shops and loot, with the game-server stand-in.
 public class QuestShopTests {
@@ -27,7 +28,7 @@ public class QuestShopTests {
 		GameState.localPlayerInventory.SetCountForItem("Gold", 100);
 	}
 
-	static NPCQuestText Text(NPCQuestText.NPCQuestTextType type, string target = null) {
+	static NPCQuestText Text(Kind type, string target = null) {
 		var t = Scene.Make<NPCQuestText>("Text");
 		t.textType = type;
 		t.targetName = target;
@@ -72,11 +73,13 @@ public class QuestShopTests {
 		var npc = Scene.Make<NPC>("Npc");
 		npc.npcName = "Old Man";
 		npc.transform.position = new Vector3(-1, 0, 10);
-		foreach (var t in new[] { NPCQuestText.NPCQuestTextType.StartQuest, NPCQuestText.NPCQuestTextType.BuySellNext, NPCQuestText.NPCQuestTextType.Text }) {
-			QuestTextDialog d = t == NPCQuestText.NPCQuestTextType.StartQuest ? lp.newQuestText : t == NPCQuestText.NPCQuestTextType.BuySellNext ? lp.buySellQuestText : lp.normalQuestText;
-			lp.OnQuestText(npc, Text(t, "Bears"));
+		var kinds = new[] { Kind.StartQuest, Kind.BuySellNext, Kind.Text };
+		var dialogs = new[] { lp.newQuestText, lp.buySellQuestText, lp.normalQuestText };
+		for (int i = 0; i < 3; i++) {
+			QuestTextDialog d = dialogs[i];
+			lp.OnQuestText(npc, Text(kinds[i], "Bears"));
 			Assert.True(d.gameObject.activeSelf && lp.IsInMenu());
-			Assert.Equal(new[] { "Old Man", "Hello there.", t == NPCQuestText.NPCQuestTextType.StartQuest ? "Bear Hunt" : "Into the Unknown" }, new[] { d.nameLabel.text, d.contentsLabel.text, d.questNameLabel.text });
+			Assert.Equal(new[] { "Old Man", "Hello there.", i == 0 ? "Bear Hunt" : "Into the Unknown" }, new[] { d.nameLabel.text, d.contentsLabel.text, d.questNameLabel.text });
 			d.Abort();
 		}
 		QuestTextDialog dialog = lp.normalQuestText;
@@ -84,12 +87,12 @@ public class QuestShopTests {
 		Scene.Make<QuestTextDeclineButton>("Decline", true, dialog.gameObject);
 		dialog.itemLabel.gameObject.AddComponent<ItemHover>();
 		dialog.itemIcon.gameObject.AddComponent<ItemHover>();
-		var consume = Text(NPCQuestText.NPCQuestTextType.ConsumeItem, "Fang");
+		var consume = Text(Kind.ConsumeItem, "Fang");
 		consume.remote = true;
 		consume.points = 5;
 		consume.link = "http://example.invalid/tool";
 		dialog.Begin(npc, consume);
-		dialog.Begin(npc, Text(NPCQuestText.NPCQuestTextType.StartQuest, "Nothing"));
+		dialog.Begin(npc, Text(Kind.StartQuest, "Nothing"));
 		Assert.Equal(new[] { "Rat Fang", "fang", "5 Points" }, new[] { dialog.itemLabel.text, dialog.itemIcon.spriteName, dialog.pointLabel.text });
 		Assert.True(dialog.downloadButton.gameObject.activeSelf);
 		dialog.localCamera.Yaw = 350;
@@ -99,15 +102,15 @@ public class QuestShopTests {
 		Scene.Frame("Update", new[] { KeyCode.Space }, next);
 		Assert.False(dialog.gameObject.activeSelf || lp.IsInMenu() || consume);
 		Assert.Equal(2, GameState.localPlayerInventory.GetCountForItem("Fang"));
-		dialog.Begin(npc, Text(NPCQuestText.NPCQuestTextType.ConsumeItem, "Stone"));
+		dialog.Begin(npc, Text(Kind.ConsumeItem, "Stone"));
 		Assert.Equal("Unidentified Object", dialog.itemLabel.text);
 		Scene.Frame("Update", new[] { KeyCode.Escape }, next);
 		Assert.Equal(2, GameState.localPlayerInventory.GetCountForItem("Fang"));
-		lp.newQuestText.Begin(npc, Text(NPCQuestText.NPCQuestTextType.StartQuest, "Nothing"));
+		lp.newQuestText.Begin(npc, Text(Kind.StartQuest, "Nothing"));
 		Assert.Equal("A State of Invalidity", lp.newQuestText.questNameLabel.text);
 		lp.newQuestText.End();
 		Assert.Equal("Nothing", GameState.localQuestState.currentQuest);
-		lp.newQuestText.Begin(npc, Text(NPCQuestText.NPCQuestTextType.SyncState, "Sync"));
+		lp.newQuestText.Begin(npc, Text(Kind.SyncState, "Sync"));
 		Assert.False(lp.newQuestText.gameObject.activeSelf);
 	}
 
@@ -120,7 +123,7 @@ public class QuestShopTests {
 		SellScreen sell = dialog.sellScreen;
 		Row(buy.itemPrefab);
 		Row(sell.inventoryItemPrefab);
-		dialog.Begin(npc, Text(NPCQuestText.NPCQuestTextType.BuySellNext));
+		dialog.Begin(npc, Text(Kind.BuySellNext));
 		Scene.Frame("Update", new[] { KeyCode.B }, dialog);
 		Assert.Equal(new[] { "[fff]Rat Fang|50 gold" }, Rows(buy.itemGrid));
 		buy.OnBuy();
@@ -128,7 +131,7 @@ public class QuestShopTests {
 		buy.OnBuy();
 		Assert.Equal(new[] { 4, 50 }, new[] { GameState.localPlayerInventory.GetCountForItem("Fang"), GameState.localPlayerInventory.GetCountForItem("Gold") });
 		buy.HideBuyScreen();
-		dialog.Begin(npc, Text(NPCQuestText.NPCQuestTextType.BuySellNext));
+		dialog.Begin(npc, Text(Kind.BuySellNext));
 		Scene.Frame("Update", new[] { KeyCode.S }, dialog);
 		Assert.Equal(new[] { "[fff]Rat Fang|25 gold, 4 owned" }, Rows(sell.inventoryGrid));
 		sell.OnSell1();

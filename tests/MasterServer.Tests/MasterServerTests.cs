@@ -11,12 +11,12 @@ using Xunit;
 
 public class MasterServerTests {
 
-	// A server whose database holds a game-server user "gs" (password "pw"), made as the README says.
-	static int StartWithServerUser(out string db) {
-		db = Wire.NewDb();
+	// A server whose database holds a game-server user made as the README says, and its connection.
+	static Wire ServerUser(out int port, string db) {
 		new Database(db).CreateUser("gs", "servers", "pw");
 		Wire.Sql(db, "UPDATE users SET type = 1 WHERE name = 'gs'");
-		return Wire.Start(db);
+		port = Wire.Start(db);
+		return new Wire(port).Send("Login", "gs", "pw").Skip("bi");
 	}
 
 	static Wire Registered(int port, string user, string team = "team") {
@@ -82,11 +82,9 @@ public class MasterServerTests {
 
 	[Fact]
 	public void PlayCharacterFindsServerAndCountsLogin() {
-		string db;
-		int port = StartWithServerUser(out db);
-		using (var gs = new Wire(port))
+		int port;
+		using (var gs = ServerUser(out port, Wire.NewDb()))
 		using (var p = Registered(port, "frank")) {
-			gs.Send("Login", "gs", "pw").Skip("bi");
 			int id = NewCharacter(p, gs, "Frank", "PlayMap");
 			Assert.False(p.Send("PlayCharacter", id).B);
 			Assert.True(gs.Send("RegisterServer", "PlayMap", "10.1.2.3", 7000, 4).B);
@@ -104,11 +102,10 @@ public class MasterServerTests {
 
 	[Fact]
 	public void GameServerCommandsChangeTheSavedCharacter() {
-		string db;
-		int port = StartWithServerUser(out db), id;
-		using (var gs = new Wire(port))
+		string db = Wire.NewDb();
+		int port, id;
+		using (var gs = ServerUser(out port, db))
 		using (var p = Registered(port, "gina", "Gina's")) {
-			gs.Send("Login", "gs", "pw").Skip("bi");
 			id = NewCharacter(p, gs, "Gina", "GsMap");
 			gs.Send("RegisterServer", "GsMap", "127.0.0.1", 7001, 8).Skip("b");
 			p.Send("PlayCharacter", id).Skip("bsi");
@@ -179,11 +176,9 @@ public class MasterServerTests {
 
 	[Fact]
 	public void ActiveServerListDropsClosedServers() {
-		string db;
-		int port = StartWithServerUser(out db);
+		int port;
+		Wire gs = ServerUser(out port, Wire.NewDb()).Send("RegisterServer", "ListMap", "127.0.0.5", 7005, 8).Skip("b");
 		using (var p = new Wire(port)) {
-			var gs = new Wire(port);
-			gs.Send("Login", "gs", "pw").Skip("bi").Send("RegisterServer", "ListMap", "127.0.0.5", 7005, 8).Skip("b");
 			Func<bool> listed = () => {
 				bool found = false;
 				for (int n = p.Send("ActiveServerList").I; n > 0; n--)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -55,9 +56,7 @@ public class Wire : IDisposable {
 		l.Start();
 		int port = ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
-		string[] args = new string[] { "--port", port.ToString(), "--database", db };
-		Array.Resize(ref args, 4 + extra.Length);
-		extra.CopyTo(args, 4);
+		string[] args = new[] { "--port", port.ToString(), "--database", db }.Concat(extra).ToArray();
 		new Thread(() => Program.Main(args)) { IsBackground = true }.Start();
 		for (int i = 0; i < 100; i++) {
 			try { new TcpClient("127.0.0.1", port).Close(); return port; } catch (SocketException) { Thread.Sleep(50); }
