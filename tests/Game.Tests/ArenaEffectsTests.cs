@@ -118,9 +118,10 @@ public class ArenaEffectsTests {
 		impact.particleEmitter.particleCount = 25;
 		impact.SendMessage("Update");
 		Assert.Equal(new[] { 5f, 0.5f }, new[] { light.transform.position.y, light.intensity });
-		var output = new StringWriter();
+		TextWriter stdout = Console.Out, output = new StringWriter();
 		Console.SetOut(output);
 		Scene.Make<SU_LaserImpact>("Bare").SendMessage("Start");
+		Console.SetOut(stdout);
 		Assert.Contains("Missing required child light", output.ToString());
 		var preview = Scene.Make<ScriptTestAnimation>("Preview");
 		preview.baseModel.AddComponent<Animation>();

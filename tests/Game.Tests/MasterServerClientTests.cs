@@ -53,8 +53,7 @@ public class MasterServerClientTests {
 			apply.dialog.portInput.text = Start(null, registration).ToString();
 			apply.SendMessage("OnClick");
 			panel.Connect();
-			Assert.True(panel.rulesPanel.activeSelf);
-			Assert.False(panel.gameObject.activeSelf);
+			Assert.True(panel.rulesPanel.activeSelf && !panel.gameObject.activeSelf);
 			Assert.Equal(registration == "open", panel.registerButton.activeSelf);
 			Assert.Equal(registration == "closed", panel.webButton.activeSelf);
 			panel.rulesPanel.SetActive(false);
@@ -75,15 +74,17 @@ public class MasterServerClientTests {
 		Connect(Start());
 		var form = Scene.Make<Transform>("Form");
 		var button = Scene.Make<RegisterButton>("Register", true, form.gameObject);
+		GameObject[] panels = { button.invalidPanel, button.passwordsDoNotMatchPanel, button.successPanel, button.serverErrorPanel };
 		System.Func<string, string, GameObject> click = (pw1, pw2) => {
-			foreach (GameObject p in new[] { button.invalidPanel, button.passwordsDoNotMatchPanel, button.successPanel, button.serverErrorPanel, form.gameObject }) p.SetActive(p == form.gameObject);
+			foreach (GameObject p in panels) p.SetActive(false);
+			form.gameObject.SetActive(true);
 			button.username.text = "lee";
 			button.team.text = "Lee's";
 			button.password1.text = pw1;
 			button.password2.text = pw2;
 			button.SendMessage("OnClick");
 			Assert.False(form.gameObject.activeSelf);
-			return new[] { button.invalidPanel, button.passwordsDoNotMatchPanel, button.successPanel, button.serverErrorPanel }.First(p => p.activeSelf);
+			return panels.First(p => p.activeSelf);
 		};
 		Assert.Same(button.invalidPanel, click("", ""));
 		Assert.Same(button.passwordsDoNotMatchPanel, click("a", "b"));

@@ -187,7 +187,7 @@ public class MasterServerTests {
 			};
 			Assert.True(listed());
 			gs.Dispose();
-			Thread.Sleep(300);
+			for (int i = 0; i < 50 && listed(); i++) Thread.Sleep(50);
 			Assert.False(listed());
 		}
 	}
