@@ -14,15 +14,14 @@ public class KGFMapSystem : MonoBehaviour
 {
 	private bool fullscreen;
 	private bool modeStatic;
-	private bool panning;
-	private bool clickUsed;
 
 	public bool GetFullscreen() { return fullscreen; }
 	public void SetFullscreen(bool value) { fullscreen = value; }
 	public bool GetModeStatic() { return modeStatic; }
 	public void SetModeStatic(bool value) { modeStatic = value; }
-	public void StopMapPanning() { panning = false; }
-	public void SetClickUsed() { clickUsed = true; }
+	// Nothing is drawn, so the map is never panned or clicked by itself.
+	public void StopMapPanning() { }
+	public void SetClickUsed() { }
 }
 
 public class KGFMapIcon : MonoBehaviour
