@@ -225,12 +225,14 @@ public class ClientHandler {
 		case "RegisterServer": {
 			string map = reader.ReadString(), host = reader.ReadString();
 			int port = reader.ReadInt32(), max = reader.ReadInt32();
-			if (IsServer()) {
+			bool ok = IsServer();
+			if (ok) {
 				GameServer server = new GameServer(host, port, max);
-				GetMap(map).RegisterServer(server);
-				servers.Add(new KeyValuePair<GameMap, GameServer>(GetMap(map), server));
+				GameMap gameMap = GetMap(map);
+				gameMap.RegisterServer(server);
+				servers.Add(new KeyValuePair<GameMap, GameServer>(gameMap, server));
 			}
-			writer.Write(IsServer());
+			writer.Write(ok);
 			break;
 		}
 		case "ValidateCharacter": {

@@ -66,7 +66,7 @@ public class vp_Event
 		bool ok = true;
 		foreach (object target in targets.ToArray())
 		{
-			object result = vp_FPPlayerEventHandler.Invoke(target, prefix + name, arg);
+			object result = Object.Call(target, prefix + name, arg);
 			if (result is bool && !(bool)result) ok = false;
 		}
 		return ok;
@@ -134,8 +134,6 @@ public class vp_FPPlayerEventHandler : MonoBehaviour
 		HUDInteractDisable = new vp_Message("HUDInteractDisable", targets);
 		targets.Add(this);
 	}
-
-	internal static object Invoke(object target, string method, object arg) { return Call(target, method, arg); }
 
 	public void Register(object target) { if (!targets.Contains(target)) targets.Add(target); }
 
