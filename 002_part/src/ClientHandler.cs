@@ -57,8 +57,11 @@ public class ClientHandler {
 		} catch (Exception e) {
 			Console.WriteLine("Connection closed: " + e.Message);
 		} finally {
-			foreach (KeyValuePair<GameMap, GameServer> entry in servers)
+			foreach (KeyValuePair<GameMap, GameServer> entry in servers) {
 				entry.Key.RemoveServer(entry.Value);
+				foreach (Character ch in entry.Value.GetCharacters())
+					Leave(ch);
+			}
 			stream.Close();
 		}
 	}
@@ -212,11 +215,11 @@ public class ClientHandler {
 				ch.UpdateConnection(server);
 				server = ch.WaitForConnection();
 			}
-			writer.Write(server != null);
-			if (server == null) {
+			if (server == null)
 				ch.LogOut();
+			writer.Write(server != null);
+			if (server == null)
 				break;
-			}
 			writer.Write(server.GetAddress());
 			writer.Write(server.GetPort());
 			writer.Write(token);
@@ -237,7 +240,8 @@ public class ClientHandler {
 		}
 		case "ValidateCharacter": {
 			Character ch = ServerCharacter(reader.ReadInt32());
-			bool ok = ch != null && ch.ValidateLoginToken(reader.ReadString());
+			string token = reader.ReadString();
+			bool ok = ch != null && ch.ValidateLoginToken(token);
 			writer.Write(ok);
 			if (ok)
 				WriteState(ch);
@@ -247,6 +251,13 @@ public class ClientHandler {
 			HandleCharacterCommand(command);
 			break;
 		}
+	}
+	
+	// A character leaves its game server: logged out, disconnected, no longer active in its team.
+	private static void Leave(Character ch) {
+		ch.LogOut();
+		ch.Disconnect();
+		ch.GetUser().GetTeam().RemoveActiveCharacter(ch);
 	}
 	
 	// The server commands that change one character or its team: (int id, then the arguments).
@@ -321,11 +332,7 @@ public class ClientHandler {
 			return;
 		}
 		case "CharacterLeft":
-			if (ok) {
-				ch.LogOut();
-				ch.Disconnect();
-				ch.GetUser().GetTeam().RemoveActiveCharacter(ch);
-			}
+			if (ok) Leave(ch);
 			break;
 		default:
 			throw new IOException("unknown command " + command);

@@ -116,8 +116,7 @@ public class Database {
 			if (rows.Count > 0) {
 				teamId = Convert.ToInt32(rows[0][0]);
 			} else {
-				Execute("INSERT INTO teams (name, hash) VALUES (@p0, @p1)", teamText, RandomHex());
-				teamId = Convert.ToInt32(Query("SELECT last_insert_rowid()")[0][0]);
+				teamId = Convert.ToInt32(Query("INSERT INTO teams (name, hash) VALUES (@p0, @p1) RETURNING id", teamText, RandomHex())[0][0]);
 			}
 			Execute("INSERT INTO users (name, password, team_id) VALUES (@p0, @p1, @p2)", name, HashPassword(password, RandomHex()), teamId);
 			return GetUserByName(name);
@@ -175,8 +174,7 @@ public class Database {
 		lock(characters) {
 			if (IsCharacterNameTaken(name))
 				return -1;
-			Execute("INSERT INTO characters (user_id, name, avatar, location) VALUES (@p0, @p1, @p2, 'StartingCave')", user.GetId(), name, avatar);
-			return Convert.ToInt32(Query("SELECT last_insert_rowid()")[0][0]);
+			return Convert.ToInt32(Query("INSERT INTO characters (user_id, name, avatar, location) VALUES (@p0, @p1, @p2, 'StartingCave') RETURNING id", user.GetId(), name, avatar)[0][0]);
 		}
 	}
 	

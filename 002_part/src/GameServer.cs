@@ -33,6 +33,12 @@ public class GameServer {
 		}
 	}
 	
+	public List<Character> GetCharacters() {
+		lock(chars) {
+			return new List<Character>(chars);
+		}
+	}
+	
 	public void AddCharacter(Character ch) {
 		lock(chars) {
 			if (!chars.Contains(ch))

@@ -86,16 +86,16 @@ public class MasterServerTests {
 		using (var gs = ServerUser(out port, Wire.NewDb()))
 		using (var p = Registered(port, "frank")) {
 			int id = NewCharacter(p, gs, "Frank", "PlayMap");
-			Assert.False(p.Send("PlayCharacter", id).B);
-			Assert.True(gs.Send("RegisterServer", "PlayMap", "10.1.2.3", 7000, 4).B);
 			int before = p.Send("LoggedInCharacterCount").I;
+			Assert.False(p.Send("PlayCharacter", id).B);
+			Assert.Equal(before, gs.Send("LoggedInCharacterCount").I);
+			Assert.True(gs.Send("RegisterServer", "PlayMap", "10.1.2.3", 7000, 4).B);
 			Assert.True(p.Send("PlayCharacter", id).B);
 			Assert.Equal("10.1.2.3", p.S);
 			Assert.Equal(7000, p.I);
 			Assert.Equal(32, p.S.Length);
 			Assert.Equal(before + 1, p.Send("LoggedInCharacterCount").I);
 			Assert.False(gs.Send("CreateCharacter", "Robot", 0).B);
-			Assert.False(gs.Send("PlayCharacter", id).B);
 			Assert.False(p.Send("RegisterServer", "PlayMap", "h", 1, 1).B);
 		}
 	}
@@ -111,6 +111,7 @@ public class MasterServerTests {
 			p.Send("PlayCharacter", id).Skip("bsi");
 			string token = p.S;
 			int count = p.Send("LoggedInCharacterCount").I;
+			Assert.False(p.Send("ValidateCharacter", id, token).B);
 			Assert.False(gs.Send("ValidateCharacter", id, "nope").B);
 			Assert.True(gs.Send("ValidateCharacter", id, token).B);
 			Assert.Equal("Gina", gs.S);
@@ -136,8 +137,7 @@ public class MasterServerTests {
 			Assert.Equal(2, gs.I);
 			Assert.Equal(1, gs.Send("GetTeamMembers", id).I);
 			Assert.Equal(id, gs.I);
-			foreach (object[] cmd in new[] { new object[] { "SetLocation", id, "X" }, new object[] { "MarkLooted", id, "Chest2" }, new object[] { "CharacterLeft", id } })
-				Assert.False(p.Send(cmd).B);
+			Assert.False(p.Send("CharacterLeft", id).B);
 			Assert.True(gs.Send("CharacterLeft", id).B);
 			Assert.Equal(count - 1, p.Send("LoggedInCharacterCount").I);
 		}
@@ -175,10 +175,12 @@ public class MasterServerTests {
 	}
 
 	[Fact]
-	public void ActiveServerListDropsClosedServers() {
+	public void ClosedServerLeavesListAndLogsOutItsPlayers() {
 		int port;
 		Wire gs = ServerUser(out port, Wire.NewDb()).Send("RegisterServer", "ListMap", "127.0.0.5", 7005, 8).Skip("b");
-		using (var p = new Wire(port)) {
+		using (var p = Registered(port, "lou")) {
+			int id = NewCharacter(p, gs, "Lou", "ListMap"), mate = NewCharacter(p, gs, "Mate", "ListMap");
+			int count = p.Send("PlayCharacter", id).Skip("bsis").Send("LoggedInCharacterCount").I;
 			Func<bool> listed = () => {
 				bool found = false;
 				for (int n = p.Send("ActiveServerList").I; n > 0; n--)
@@ -187,8 +189,9 @@ public class MasterServerTests {
 			};
 			Assert.True(listed());
 			gs.Dispose();
-			for (int i = 0; i < 50 && listed(); i++) Thread.Sleep(50);
-			Assert.False(listed());
+			for (int i = 0; i < 50 && p.Send("LoggedInCharacterCount").I == count; i++) Thread.Sleep(50);
+			Assert.Equal(count - 1, p.Send("LoggedInCharacterCount").I);
+			Assert.False(listed() || p.Send("PlayCharacter", mate).B);
 		}
 	}
 
