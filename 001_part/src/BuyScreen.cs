@@ -34,6 +34,9 @@ public class BuyScreen : MonoBehaviour
 
 			GameObject newItem = (GameObject)Instantiate(itemPrefab);
 			newItem.transform.parent = itemGrid;
+			newItem.transform.localPosition = new Vector3(0f, 0f, 0f);
+			newItem.transform.localRotation = Quaternion.identity;
+			newItem.transform.localScale = new Vector3(1f, 1f, 1f);
 			newItem.name = itemData.itemDescription;
 			newItem.transform.Find("Icon").GetComponent<UISprite>().spriteName = itemData.iconName;
 			newItem.transform.Find("Name").GetComponent<UILabel>().text = itemData.coloredItemDescription;
@@ -63,6 +66,11 @@ public class BuyScreen : MonoBehaviour
 			return;
 		}
 		GameState.gameServer.BuyItem(npc, selectedItemName, 1);
+	}
+
+	// The game server answers a purchase later, so the gold is shown afresh each frame.
+	void Update()
+	{
 		goldLabel.text = GameState.localPlayerInventory.GetCountForItem("Gold").ToString() + " Gold";
 	}
 

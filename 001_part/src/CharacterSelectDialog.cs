@@ -3,7 +3,6 @@ using UnityEngine;
 public class CharacterSelectDialog : MonoBehaviour
 {
 	private GameObject selectedItem;
-	private string selectedItemName;
 
 	/// <summary>
 	/// Highlights the clicked row; a null itemObj only clears the highlight.
@@ -22,7 +21,6 @@ public class CharacterSelectDialog : MonoBehaviour
 		}
 
 		selectedItem = itemObj;
-		selectedItemName = itemName;
 		selectedItem.transform.Find("Selection").gameObject.SetActive(true);
 	}
 }

@@ -9,6 +9,16 @@ public class GameLevel : MonoBehaviour
 	public string musicName;
 	public int currentEnemies;
 
+	// Entering the level starts its music.
+	void Start()
+	{
+		if (AudioController.DoesInstanceExist())
+		{
+			AudioController.PlayMusic(musicName);
+			GameState.currentMusic = musicName;
+		}
+	}
+
 	// A plain level keeps its one track.
 	protected virtual void UpdateMusic()
 	{

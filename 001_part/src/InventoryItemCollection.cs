@@ -9,6 +9,6 @@ public class InventoryItemCollection
 
 	public Item GetItemByName(string name)
 	{
-		return items.Find(item => item.name == name);
+		return items.Find(delegate(Item item) { return item.name == name; });
 	}
 }

@@ -26,6 +26,9 @@ public class InventoryScreen : MonoBehaviour
 
 			GameObject newItem = (GameObject)Instantiate(inventoryItemPrefab);
 			newItem.transform.parent = inventoryGrid;
+			newItem.transform.localPosition = new Vector3(0f, 0f, 0f);
+			newItem.transform.localRotation = Quaternion.identity;
+			newItem.transform.localScale = new Vector3(1f, 1f, 1f);
 			newItem.name = itemData.itemDescription;
 			GameObject icon = newItem.transform.Find("Icon").gameObject;
 			icon.GetComponent<UISprite>().spriteName = itemData.iconName;

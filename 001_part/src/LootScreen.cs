@@ -23,6 +23,9 @@ public class LootScreen : MonoBehaviour
 			Item itemData = GameState.GetInventoryItemCollection().GetItemByName(entry.Key);
 			GameObject newItem = (GameObject)Instantiate(lootItemPrefab);
 			newItem.transform.parent = lootGrid;
+			newItem.transform.localPosition = new Vector3(0f, 0f, 0f);
+			newItem.transform.localRotation = Quaternion.identity;
+			newItem.transform.localScale = new Vector3(1f, 1f, 1f);
 			newItem.name = entry.Key;
 			newItem.transform.Find("Name").GetComponent<UILabel>().text = (itemData != null) ? itemData.coloredItemDescription : entry.Key;
 			newItem.transform.Find("Details").GetComponent<UILabel>().text = entry.Value.ToString();

@@ -6,8 +6,8 @@ using System.Text;
 
 /// <summary>
 /// The connection to the master server. Each call sends its request, reads the reply and then
-/// calls the callback on the caller's thread. A broken connection answers with failure and stays
-/// closed.
+/// calls the callback on the caller's thread. A broken connection answers with failure, is dropped
+/// from GameState and shown by the scene's MasterServerErrorPanel.
 /// </summary>
 public class MasterServerConnection
 {
@@ -48,47 +48,59 @@ public class MasterServerConnection
 	// connection is broken.
 	private bool Request(Action<BinaryReader> readReply, string command, params object[] args)
 	{
-		if (!connected)
+		if (connected)
 		{
-			return false;
-		}
-		try
-		{
-			writer.Write(command);
-			foreach (object arg in args)
+			try
 			{
-				if (arg is int) writer.Write((int)arg);
-				else writer.Write((string)arg);
+				writer.Write(command);
+				foreach (object arg in args)
+				{
+					if (arg is int) writer.Write((int)arg);
+					else writer.Write((string)arg);
+				}
+				writer.Flush();
+				readReply(reader);
+				return true;
 			}
-			writer.Flush();
-			readReply(reader);
-			return true;
+			catch (IOException)
+			{
+			}
+			catch (ObjectDisposedException)
+			{
+			}
 		}
-		catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+		Close();
+		// The scene's error panel (inactive until now) drops the connection and shows the loss.
+		UnityEngine.Object[] panels = UnityEngine.Resources.FindObjectsOfTypeAll(typeof(MasterServerErrorPanel));
+		if (panels.Length > 0)
 		{
-			Close();
-			return false;
+			((MasterServerErrorPanel)panels[0]).Show();
 		}
+		else
+		{
+			GameState.DisconnectFromMasterServer();
+		}
+		return false;
 	}
 
 	public void GetCharacterNameStatus(string name, Action<NameStatusResult> callback)
 	{
 		NameStatusResult result = (NameStatusResult)(-1);
-		Request(r => result = (NameStatusResult)r.ReadInt32(), "CharacterNameStatus", name);
+		Request(delegate(BinaryReader r) { result = (NameStatusResult)r.ReadInt32(); }, "CharacterNameStatus", name);
 		callback(result);
 	}
 
 	public void IsRegistrationAllowed(Action<bool> callback)
 	{
 		bool allowed = false;
-		Request(r => allowed = r.ReadBoolean(), "RegistrationAllowed");
+		Request(delegate(BinaryReader r) { allowed = r.ReadBoolean(); }, "RegistrationAllowed");
 		callback(allowed);
 	}
 
 	public void GetLoggedInCharacterCount(Action<int> callback)
 	{
 		int count = 0;
-		Request(r => count = r.ReadInt32(), "LoggedInCharacterCount");
+		Request(delegate(BinaryReader r) { count = r.ReadInt32(); }, "LoggedInCharacterCount");
 		callback(count);
 	}
 
@@ -97,7 +109,7 @@ public class MasterServerConnection
 		bool ok = false;
 		int id = 0;
 		string teamHash = null;
-		Request(r => {
+		Request(delegate(BinaryReader r) {
 			ok = r.ReadBoolean();
 			if (ok)
 			{
@@ -111,7 +123,7 @@ public class MasterServerConnection
 	public void RegisterProductKey(ProductKeyVerifier.ProductType type, string key, Action<bool> callback)
 	{
 		bool ok = false;
-		Request(r => ok = r.ReadBoolean(), "RegisterProductKey", (int)type, key);
+		Request(delegate(BinaryReader r) { ok = r.ReadBoolean(); }, "RegisterProductKey", (int)type, key);
 		callback(ok);
 	}
 
@@ -119,7 +131,7 @@ public class MasterServerConnection
 	{
 		bool ok = false;
 		string message = "Lost connection to the master server.";
-		Request(r => {
+		Request(delegate(BinaryReader r) {
 			ok = r.ReadBoolean();
 			message = r.ReadString();
 		}, "SubmitFlag", name, answer);
@@ -129,14 +141,14 @@ public class MasterServerConnection
 	public void HasSolved(string name, Action<bool> callback)
 	{
 		bool solved = false;
-		Request(r => solved = r.ReadBoolean(), "HasSolved", name);
+		Request(delegate(BinaryReader r) { solved = r.ReadBoolean(); }, "HasSolved", name);
 		callback(solved);
 	}
 
 	public void GetActiveServerList(Action<List<ServerData>> callback)
 	{
 		var list = new List<ServerData>();
-		Request(r => {
+		Request(delegate(BinaryReader r) {
 			for (int i = r.ReadInt32(); i > 0; i--)
 			{
 				list.Add(new ServerData { host = r.ReadString(), port = r.ReadInt32(), map = r.ReadString() });

@@ -11,6 +11,6 @@ public class Quest
 
 	public Objective GetObjectiveByName(string name)
 	{
-		return objectives.Find(objective => objective.name == name);
+		return objectives.Find(delegate(Objective objective) { return objective.name == name; });
 	}
 }

@@ -10,7 +10,7 @@ public class QuestManager
 
 	public Quest GetQuestByName(string name)
 	{
-		return quests.Find(quest => quest.name == name);
+		return quests.Find(delegate(Quest quest) { return quest.name == name; });
 	}
 
 	public Quest GetCurrentQuest(Player player)

@@ -20,7 +20,6 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 public class AudioObject
 {
 	public string audioID;
-	public float volume = 1;
 	public float audioTime;
 	public Vector3 position;
 }
@@ -35,7 +34,7 @@ public class AudioController : SingletonMonoBehaviour<AudioController>
 
 	public static AudioObject PlayMusic(string audioID, float volume, float delay, float startTime)
 	{
-		instance.music = new AudioObject { audioID = audioID, volume = volume, audioTime = startTime };
+		instance.music = new AudioObject { audioID = audioID, audioTime = startTime };
 		return instance.music;
 	}
 

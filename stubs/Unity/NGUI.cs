@@ -72,23 +72,10 @@ public class UICamera : MonoBehaviour
 	public static GameObject selectedObject;
 }
 
-// A tween runs from 0 to 1 over its duration while enabled; Reset starts it again.
+// A tween: nothing is animated here, so Reset, which starts it again, has nothing to undo.
 public class UITweener : MonoBehaviour
 {
-	public float duration = 1;
-	public float tweenFactor;
-
-	public void Reset() { tweenFactor = 0; }
-
-	void Update()
-	{
-		tweenFactor += Time.deltaTime / duration;
-		if (tweenFactor >= 1)
-		{
-			tweenFactor = 1;
-			enabled = false;
-		}
-	}
+	public void Reset() { }
 }
 
 public class TweenAlpha : UITweener { }

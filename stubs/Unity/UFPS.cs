@@ -29,7 +29,6 @@ public class vp_FPInteractManager : MonoBehaviour { }
 public class vp_FPWeaponHandler : MonoBehaviour
 {
 	public List<string> weapons = new List<string>();
-	public int CurrentWeaponIndex;
 
 	public string GetWeaponNameForID(int id)
 	{
@@ -117,6 +116,7 @@ public class vp_FPPlayerEventHandler : MonoBehaviour
 {
 	private List<object> targets = new List<object>();
 	private HashSet<string> states = new HashSet<string>();
+	private float reloadTimeLeft;
 
 	public vp_Attempt DepleteAmmo, RemoveClip, SetWeaponByName;
 	public vp_Activity Reload, SetWeapon, Zoom;
@@ -156,7 +156,18 @@ public class vp_FPPlayerEventHandler : MonoBehaviour
 
 	void OnStart_SetWeapon()
 	{
-		GetComponent<vp_FPWeaponHandler>().CurrentWeaponIndex = (int)SetWeapon.Argument;
 		SetWeapon.Stop();
+	}
+
+	// The weapon reloader's part: a reload ends by itself once its time, one second, has passed.
+	void OnStart_Reload()
+	{
+		reloadTimeLeft = 1;
+	}
+
+	void Update()
+	{
+		reloadTimeLeft -= Time.deltaTime;
+		if (Reload.Active && reloadTimeLeft <= 0) Reload.Stop();
 	}
 }

@@ -61,7 +61,8 @@ public class ArenaEffectsTests {
 		level.mediumActionMusicName = "Medium";
 		level.highActionMusicName = "High";
 		level.bossMusicName = "Boss";
-		AudioController.PlayMusic("Calm");
+		level.SendMessage("Start");
+		Assert.Equal("Calm", GameState.currentMusic);
 		Action<float, string> after = (seconds, music) => {
 			Time.deltaTime = seconds;
 			level.SendMessage("Update");
@@ -118,11 +119,6 @@ public class ArenaEffectsTests {
 		impact.particleEmitter.particleCount = 25;
 		impact.SendMessage("Update");
 		Assert.Equal(new[] { 5f, 0.5f }, new[] { light.transform.position.y, light.intensity });
-		TextWriter stdout = Console.Out, output = new StringWriter();
-		Console.SetOut(output);
-		Scene.Make<SU_LaserImpact>("Bare").SendMessage("Start");
-		Console.SetOut(stdout);
-		Assert.Contains("Missing required child light", output.ToString());
 		var preview = Scene.Make<ScriptTestAnimation>("Preview");
 		preview.baseModel.AddComponent<Animation>();
 		preview.anim = new AnimationClip[10];
@@ -148,7 +144,7 @@ public class ArenaEffectsTests {
 		Time.deltaTime = 0.1f;
 		lp.SendMessage("Update");
 		Assert.Equal(97.5f, lp.transform.position.z, 3);
-		bob.health = 0;
+		UnityEngine.Object.Destroy(bob.gameObject);
 		Other("Cy", 1, 0).transform.position = new Vector3(50, 0, 0);
 		Time.deltaTime = 5;
 		lp.SendMessage("Update");

@@ -188,12 +188,13 @@ public class LevelTests {
 		Assert.True(events.Reload.Active && me.clip == 3 && me.ammo == 1);
 		me.clip = 1;
 		Assert.False(events.DepleteAmmo.Try());
-		events.Reload.Stop();
+		Time.deltaTime = 1;
+		Key();
 		Assert.True(events.DepleteAmmo.Try());
 		me.currentWeapon = "Boomstick";
 		me.ammo = 5;
 		Scene.Make<ReloadButton>("Reload", true, lp.gameObject).SendMessage("OnClick");
-		for (int i = 0; i < 3; i++) events.Reload.Stop();
+		for (int i = 0; i < 3; i++) Key();
 		Assert.Equal(new[] { 3, 3 }, new[] { me.clip, me.ammo });
 		me.clip = 0;
 		Assert.False(events.DepleteAmmo.Try() || lp.OnSetWeaponBySlot(1));

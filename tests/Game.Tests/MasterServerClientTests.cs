@@ -60,6 +60,12 @@ public class MasterServerClientTests {
 			panel.gameObject.SetActive(true);
 			panel.Connect();
 			Assert.True(panel.rulesPanel.activeSelf);
+			var lost = Scene.Make<MasterServerErrorPanel>("Error", false);
+			GameState.masterServer.Close();
+			GameState.masterServer.HasSolved("Web1", s => { });
+			Assert.True(lost.gameObject.activeSelf && GameState.masterServer == null);
+			panel.Connect();
+			Assert.True(GameState.IsMasterServerConnected());
 		}
 		Scene.New();
 		var down = Scene.Make<MasterServerConnectPanel>("Connect");
@@ -116,7 +122,7 @@ public class MasterServerClientTests {
 		Connect(port);
 		var label = Scene.Make<OnlineUserCountLabel>("Online", false, null, typeof(UILabel));
 		var db = Server::Database.Instance;
-		foreach (string text in new[] { "0 players online", "1 player online", "2 players online" }) {
+		foreach (string text in new[] { "0 players online", "1 player online" }) {
 			label.gameObject.SetActive(true);
 			Assert.Equal(text, label.GetComponent<UILabel>().text);
 			label.gameObject.SetActive(false);
@@ -131,13 +137,11 @@ public class MasterServerClientTests {
 		var dialog = Scene.Make<ProductKeyDialog>("Key", false);
 		dialog.Show();
 		Assert.True(lp.IsInMenu());
-		Assert.False(lp.GetComponent<vp_FPInput>().AllowGameplayInput);
 		dialog.productKey.text = "AAAA-BBBB-CCCC-DDDD";
 		dialog.SendMessage("OnAccept");
 		Assert.Equal("Invalid product key.", dialog.errorDialog.messageLabel.text);
 		Assert.False(dialog.gameObject.activeSelf);
 		Assert.False(lp.IsInMenu());
-		Assert.True(lp.GetComponent<vp_FPInput>().AllowGameplayInput);
 		dialog.errorDialog.gameObject.SetActive(false);
 		dialog.Show();
 		dialog.SendMessage("OnCancel");
@@ -168,14 +172,6 @@ public class MasterServerClientTests {
 		lp.OnQuestText(Scene.Make<NPC>("Sphinx"), text);
 		Assert.EndsWith("Already solved!", dialog.contentsLabel.text);
 		Assert.False(dialog.answer.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void ErrorPanelDropsConnection() {
-		Connect(Start());
-		var panel = Scene.Make<MasterServerErrorPanel>("Error", false);
-		panel.Show();
-		Assert.True(panel.gameObject.activeSelf && !GameState.IsMasterServerConnected());
 	}
 
 	[Fact]

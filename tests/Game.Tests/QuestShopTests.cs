@@ -129,7 +129,9 @@ public class QuestShopTests {
 		buy.OnBuy();
 		buy.itemGrid.GetChild(0).Find("Name").SendMessage("OnClick");
 		buy.OnBuy();
-		Assert.Equal(new[] { 4, 50 }, new[] { GameState.localPlayerInventory.GetCountForItem("Fang"), GameState.localPlayerInventory.GetCountForItem("Gold") });
+		buy.SendMessage("Update");
+		Assert.Equal("50 Gold", buy.goldLabel.text);
+		Assert.Equal(4, GameState.localPlayerInventory.GetCountForItem("Fang"));
 		buy.HideBuyScreen();
 		dialog.Begin(npc, Text(Kind.BuySellNext));
 		Scene.Frame("Update", new[] { KeyCode.S }, dialog);
