@@ -213,6 +213,8 @@ public class QuestTextDialog : MonoBehaviour
 		// The fields are cleared before the NPC is notified. A Begin called from
 		// OnQuestTextComplete is then not rejected by the open-text check.
 		NPCQuestText cachedText = text;
+		// The answer is read now, because a Begin called from OnQuestTextComplete clears the field.
+		string cachedAnswer = (this.answer != null) ? this.answer.text : null;
 
 		// Clear out local variables
 		text_npc = null;
@@ -230,9 +232,7 @@ public class QuestTextDialog : MonoBehaviour
 		// Submit web flag (if we're a web flag)
 		if (cachedText.textType == NPCQuestText.NPCQuestTextType.WebFlag)
 		{
-			// The answer is read after the dialog is hidden. The field keeps its text until the
-			// next Begin clears it.
-			GameState.masterServer.SubmitFlag(cachedText.targetName, this.answer.text, delegate(bool ok, string message) {
+			GameState.masterServer.SubmitFlag(cachedText.targetName, cachedAnswer, delegate(bool ok, string message) {
 				this.errorDialog.ShowError(message);
 			});
 		}

@@ -85,6 +85,7 @@ public class Character
 		}
 		
 		Console.WriteLine("Character " + name + " assigned to " + server.GetAddress() + ":" + server.GetPort());
+		Disconnect();
 		this.connection = server;
 		this.connection.AddCharacter(this);
 		this.connectionEvent.Set();

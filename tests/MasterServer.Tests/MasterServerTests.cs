@@ -170,8 +170,11 @@ public class MasterServerTests {
 		make(3, team).UpdateConnection(mate);
 		Assert.Same(mate, map.FindServerForCharacter(me));
 		make(4, other).UpdateConnection(mate);
-		make(5, other).UpdateConnection(first);
+		var five = make(5, other);
+		five.UpdateConnection(first);
 		Assert.Null(map.FindServerForCharacter(me));
+		five.UpdateConnection(full);
+		Assert.Same(first, map.FindServerForCharacter(me));
 	}
 
 	[Fact]
