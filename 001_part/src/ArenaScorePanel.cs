@@ -76,39 +76,38 @@ public class ArenaScorePanel : MonoBehaviour
 	/// </summary>
 	public void UpdatePanel()
 	{
-		bool flag = this.requested;
+		bool show = this.requested;
 		if (GameState.isArena && ArenaState.instance.IsGameComplete())
 		{
-			flag = true;
+			show = true;
 		}
-		if (flag)
+		if (show)
 		{
 			if (!base.gameObject.activeSelf)
 			{
 				LocalPlayerEvents.localPlayer.GetComponent<LocalPlayer>().EnterMenu();
 				base.gameObject.SetActive(true);
 			}
-			List<Player>[] array = new List<Player>[2];
-			array[0] = new List<Player>();
-			array[1] = new List<Player>();
-			GameObject[] array2 = GameObject.FindGameObjectsWithTag("Player");
-			for (int i = 0; i < array2.Length; i++)
+			List<Player>[] teamPlayers = new List<Player>[2];
+			teamPlayers[0] = new List<Player>();
+			teamPlayers[1] = new List<Player>();
+			GameObject[] playerObjects = GameObject.FindGameObjectsWithTag("Player");
+			for (int i = 0; i < playerObjects.Length; i++)
 			{
-				GameObject gameObject = array2[i];
-				Player component = gameObject.GetComponent<Player>();
-				if (!(component == null))
+				Player player = playerObjects[i].GetComponent<Player>();
+				if (player != null)
 				{
 					// Players with any other team index are left off the board.
-					if (component.arenaTeamIndex == 0 || component.arenaTeamIndex == 1)
+					if (player.arenaTeamIndex == 0 || player.arenaTeamIndex == 1)
 					{
-						array[component.arenaTeamIndex].Add(component);
+						teamPlayers[player.arenaTeamIndex].Add(player);
 					}
 				}
 			}
-			foreach (List<Player> collection in array)
+			foreach (List<Player> players in teamPlayers)
 			{
 				// Order is more kills, then more assists, then fewer deaths, then name.
-				collection.Sort(delegate(Player a, Player b)
+				players.Sort(delegate(Player a, Player b)
 				{
 					if (a.arenaKills < b.arenaKills)
 					{
@@ -142,7 +141,7 @@ public class ArenaScorePanel : MonoBehaviour
 				for (int k = 0; k < 8; k++)
 				{
 					// Players past the eighth are not shown, and unused rows are hidden.
-					if (k < array[j].Count)
+					if (k < teamPlayers[j].Count)
 					{
 						this.names[j, k].gameObject.SetActive(true);
 						this.teams[j, k].gameObject.SetActive(true);
@@ -151,19 +150,19 @@ public class ArenaScorePanel : MonoBehaviour
 						this.deaths[j, k].gameObject.SetActive(true);
 						// The local player's row uses the local name and team, tinted by the
 						// colour tag.
-						if (array[j][k] == LocalPlayerEvents.localPlayer)
+						if (teamPlayers[j][k] == LocalPlayerEvents.localPlayer)
 						{
 							this.names[j, k].text = "[8080ff]" + GameState.localPlayerInfo.name;
 							this.teams[j, k].text = GameState.localPlayerInfo.teamName;
 						}
 						else
 						{
-							this.names[j, k].text = array[j][k].GetComponent<ReplicatedObject>().replicationName;
-							this.teams[j, k].text = array[j][k].team;
+							this.names[j, k].text = teamPlayers[j][k].GetComponent<ReplicatedObject>().replicationName;
+							this.teams[j, k].text = teamPlayers[j][k].team;
 						}
-						this.kills[j, k].text = array[j][k].arenaKills.ToString();
-						this.assists[j, k].text = array[j][k].arenaAssists.ToString();
-						this.deaths[j, k].text = array[j][k].arenaDeaths.ToString();
+						this.kills[j, k].text = teamPlayers[j][k].arenaKills.ToString();
+						this.assists[j, k].text = teamPlayers[j][k].arenaAssists.ToString();
+						this.deaths[j, k].text = teamPlayers[j][k].arenaDeaths.ToString();
 					}
 					else
 					{
