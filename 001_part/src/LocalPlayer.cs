@@ -364,7 +364,7 @@ public class LocalPlayer : LocalPlayerEvents {
 		// about every 0.067 s, whatever the frame rate.
 		networkUpdateTime -= Time.deltaTime;
 		if(networkUpdateTime < 0) {
-			networkUpdateTime = 1.0f / (float)networkUpdatesPerSecond;
+			networkUpdateTime = 1.0f / networkUpdatesPerSecond;
 			RemoteUpdate();
 		}
 
@@ -407,7 +407,7 @@ public class LocalPlayer : LocalPlayerEvents {
         if (GameState.IsGameServerConnected() && !spectatorChangingMap) {
             networkUpdateTime -= Time.deltaTime;
             if(networkUpdateTime < 0) {
-                networkUpdateTime = 1.0f / (float)networkUpdatesPerSecond;
+                networkUpdateTime = 1.0f / networkUpdatesPerSecond;
                 RemoteUpdate();
             }
         
@@ -605,23 +605,23 @@ public class LocalPlayer : LocalPlayerEvents {
 		}
 	}
 
-	public void Damage(float val)
+	public void Damage(float damage)
 	{
 		if (damageFlashTexture == null)
 			return;
 
 		// Each point of damage adds 0.01 to the flash alpha. So 30 damage adds 0.3, and the flash
 		// fades in OnGUI until the alpha falls below 0.01.
-		damageFlashColor.a += val / 100;
+		damageFlashColor.a += damage / 100;
 	}
 	
-	public override void OnUpdateHealth(int val)
+	public override void OnUpdateHealth(int health)
 	{
 		// Compares the new health with the current one before the player updates it. Only a loss
 		// of health causes a flash.
-		int delta = val - player.health;
+		int delta = health - player.health;
 		if (delta < 0)
-			Damage((float)-delta);
+			Damage(-delta);
 	}
 	
 	protected virtual void OnMessage_HUDInteractEnable(vp_Interactable interactable)
@@ -898,7 +898,7 @@ public class LocalPlayer : LocalPlayerEvents {
 				// A non-zero targetCount shows kills against the target. Otherwise, on the target
 				// map, the display counts living, enabled enemies with the matching name.
 				if (killObjective.targetCount != 0) {
-					questText.text = objective.displayName + " (" + player.questState.currentQuestKillCount + "/" + ((KillObjective)objective).targetCount + ")";
+					questText.text = objective.displayName + " (" + player.questState.currentQuestKillCount + "/" + killObjective.targetCount + ")";
 				} else if (killObjective.targetMapName == Application.loadedLevelName) {
 					
 					GameObject[] enemies = GameObject.FindGameObjectsWithTag("Enemy");

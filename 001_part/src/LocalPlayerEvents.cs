@@ -29,7 +29,7 @@ public class LocalPlayerEvents : MonoBehaviour
 	}
 
 	public virtual void OnRespawn() { }
-	public virtual void OnUpdateHealth(int val) { }
+	public virtual void OnUpdateHealth(int health) { }
 	public virtual void OnUpdateCountdown(int t, string desc) { }
 	public virtual bool OnSetWeaponBySlot(int id) { return false; }
 	public virtual void OnUseAccessory(string name, string details, int intensity, float timeLeft) { }

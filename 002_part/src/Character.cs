@@ -79,7 +79,7 @@ public class Character
 	
 	public void UpdateConnection(GameServer server)
 	{
-		if ((object)this.connection == (object)server) //no change
+		if (this.connection == server) //no change
 		{
 			return;
 		}
