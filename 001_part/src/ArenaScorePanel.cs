@@ -83,10 +83,10 @@ public class ArenaScorePanel : MonoBehaviour
 		}
 		if (show)
 		{
-			if (!base.gameObject.activeSelf)
+			if (!gameObject.activeSelf)
 			{
 				LocalPlayerEvents.localPlayer.GetComponent<LocalPlayer>().EnterMenu();
-				base.gameObject.SetActive(true);
+				gameObject.SetActive(true);
 			}
 			List<Player>[] teamPlayers = new List<Player>[2];
 			teamPlayers[0] = new List<Player>();
@@ -194,9 +194,9 @@ public class ArenaScorePanel : MonoBehaviour
 			}
 			this.goal.text = "Team Deathmatch - [8080ff]" + ArenaState.instance.goalScore.ToString() + "[ffffff] points to win";
 		}
-		else if (base.gameObject.activeSelf)
+		else if (gameObject.activeSelf)
 		{
-			base.gameObject.SetActive(false);
+			gameObject.SetActive(false);
 			LocalPlayerEvents.localPlayer.GetComponent<LocalPlayer>().ExitMenu();
 		}
 	}
